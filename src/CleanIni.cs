@@ -28,7 +28,7 @@ namespace Inf.Optimization
                         status = true;
                     }
                 }
-                else if (status && item != "")
+                else if (status && item.Trim() != "")
                 {
                     tempArray.Add(item.Trim());
                 }

@@ -9,7 +9,7 @@ namespace Inf.Optimization.Tests
     {
         const string Input =
             "; preamble comment\n[Version]\nSignature=\"$Windows NT$\"\n\n[Strings]\nDiskName = \"Disk 1\"\n" +
-            "[version]\n  Class=Net  \n[strings]\nVendor=\"Acme\"\n[Manufacturer]\n%Vendor%=Models\n";
+            "[version]\n  Class=Net  \n \t \n[strings]\nVendor=\"Acme\"\n[Manufacturer]\n%Vendor%=Models\n";
 
         static readonly string Cleaned = string.Join(Environment.NewLine,
             "[Version]", "Signature=\"$Windows NT$\"", "Class=Net", "",
