@@ -49,17 +49,17 @@ namespace Inf.Optimization
                 return 0;
             }
 
-            string InputFileName = args[0].ToString().Trim();
+            string InputFileName = args[0].Trim();
             string OutputFileName;
             if (args.Length == 1)
             {
                 // With one argument the output path equals the input path, so the file is
                 // rewritten in place.
-                OutputFileName = args[0].ToString().Trim();
+                OutputFileName = args[0].Trim();
             }
             else
             {
-                OutputFileName = args[1].ToString().Trim();
+                OutputFileName = args[1].Trim();
             }
 
             #endregion Initial arguments validate
