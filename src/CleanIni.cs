@@ -120,11 +120,11 @@ namespace Inf.Optimization
                         // Verify if [Section] already exist on array
                         //  true  : already exist
                         //  false : not exist
-                        foreach (string tmptest in UniqueSections)
+                        foreach (string knownSection in UniqueSections)
                         {
                             // Case-insensitive, so "[Strings]" and "[strings]" count as one
                             // section under the first spelling.
-                            if (String.Compare(item.Trim(), tmptest, true) == 0)
+                            if (String.Compare(item.Trim(), knownSection, true) == 0)
                             {
                                 AlreadyExist = true;
                             }
